@@ -4,6 +4,7 @@ using VALRIDORPartnerConnect.Model.Empanel;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Data.Common;
 using System.IO;
@@ -238,7 +239,7 @@ namespace WalkInConsole
                 if (Obj.Pan_No != "")
                 {
                     string JsonData;
-                    string url = "https://api.partner-api.example:8085/api-container/getViewEnquirys?pancrd=" + Obj.Pan_No.ToString();
+                    string url = ConfigurationManager.AppSettings["PartnerApiUrl"] + "getViewEnquirys?pancrd=" + Obj.Pan_No.ToString();
                     WebRequest request = WebRequest.Create(url);
                     request.Method = "POST";
                     // The token is obtained once in Main and reused for every contact, so if it
@@ -295,7 +296,7 @@ namespace WalkInConsole
 
             try
             {
-                string authUrl = "https://api.partner-api.example:8085/api-container/signIn/authenticate";
+                string authUrl = ConfigurationManager.AppSettings["PartnerApiUrl"] + "signIn/authenticate";
 
                 string payload = "{ \"email\":\"internaluser@partner-api.example\", \"password\":\"<password>\" }";
 
