@@ -28,9 +28,9 @@ namespace WalkInService
                 }
                 finally
                 {
-                    // The finally block closes the connection only if it is still open, so an
-                    // error does not leave it open.
-                    if (dbCommand.Connection.State == ConnectionState.Open)
+                    // The finally block closes the connection only if one was attached and is still
+                    // open, so an error does not leave it open and a failed open keeps its own error.
+                    if (dbCommand.Connection != null && dbCommand.Connection.State == ConnectionState.Open)
                     {
                         dbCommand.Connection.Close();
                         dbCommand.Connection.Dispose();

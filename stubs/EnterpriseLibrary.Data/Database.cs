@@ -15,16 +15,21 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             this.connectionString = connectionString;
         }
 
-        // The command carries its own connection, which the caller closes.
+        // As in the block, the command gets its connection only once ExecuteDataSet has opened one.
         public DbCommand GetStoredProcCommand(string storedProcedureName)
         {
-            return new MySqlCommand(storedProcedureName, new MySqlConnection(connectionString)) { CommandType = CommandType.StoredProcedure };
+            return new MySqlCommand(storedProcedureName) { CommandType = CommandType.StoredProcedure };
         }
 
         public DataSet ExecuteDataSet(DbCommand command)
         {
             DataSet ds = new DataSet();
-            new MySqlDataAdapter((MySqlCommand)command).Fill(ds);
+            using (MySqlConnection connection = new MySqlConnection(connectionString))
+            {
+                connection.Open();
+                command.Connection = connection;
+                new MySqlDataAdapter((MySqlCommand)command).Fill(ds);
+            }
             return ds;
         }
     }

@@ -67,6 +67,26 @@ namespace WalkInConsole.Tests
             Assert.Equal(3, Enquiries("2").Count);
         }
 
+        [Fact]
+        public void RunLogsTheDatabaseErrorWhenTheDatabaseIsUnreachable()
+        {
+            string config = Path.Combine(ExeDir, "WalkInConsole.exe.config");
+            string text = File.ReadAllText(config);
+            // Nothing listens on port 1, so opening the connection fails.
+            File.WriteAllText(config, text.Replace("Server=localhost", "Server=localhost;Port=1"));
+            string log;
+            try
+            {
+                log = Run(false);
+            }
+            finally
+            {
+                File.WriteAllText(config, text);
+            }
+
+            Assert.Contains("\tUnable to connect to any of the specified MySQL hosts.", log);
+        }
+
         static string Run(bool withApi)
         {
             Process api = withApi ? Start("python3", "\"" + Path.Combine(Root, "stubs", "partner-api", "server.py") + "\"") : null;
