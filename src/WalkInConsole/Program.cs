@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Transactions;
 using WalkInService;
 
 namespace WalkInConsole
@@ -204,15 +205,20 @@ namespace WalkInConsole
 
                 List<mBrokerBookingSFDC> lstJSONList = Common.JSONDeSerialize<List<mBrokerBookingSFDC>>(JsonData);
                 Log("Count", "Bookings fetched " + lstJSONList.Count().ToString());
-                // Stored bookings are deleted only after the new list has been fetched and parsed.
-                DeleteBrokerBooking(Obj.EmpanelmentID, EmplContID);
-                Log("Activity", "Adding Bookings");
-                foreach (mBrokerBookingSFDC item in lstJSONList)
+                // Stored bookings are deleted only after the new list has been fetched and parsed,
+                // in one transaction with the adds.
+                using (TransactionScope scope = new TransactionScope())
                 {
-                    mBrokerBooking Booking = item.ToBrokerBooking();
-                    Booking.EmplContID = EmplContID;
-                    Booking.EmplID = Obj.EmpanelmentID;
-                    AddBrokerBooking(Booking);
+                    DeleteBrokerBooking(Obj.EmpanelmentID, EmplContID);
+                    Log("Activity", "Adding Bookings");
+                    foreach (mBrokerBookingSFDC item in lstJSONList)
+                    {
+                        mBrokerBooking Booking = item.ToBrokerBooking();
+                        Booking.EmplContID = EmplContID;
+                        Booking.EmplID = Obj.EmpanelmentID;
+                        AddBrokerBooking(Booking);
+                    }
+                    scope.Complete();
                 }
             }
             catch (Exception e)
@@ -257,23 +263,27 @@ namespace WalkInConsole
                     Log("Count", "Enquiries fetched " + lstJSONList.Count().ToString());
                     Log("Activity", "Deleting Broker Enquiries");
                     // The delete runs only after the response has been fetched and parsed, so a
-                    // network or JSON failure leaves the old enquiries in place; a failure while
-                    // adding, though, leaves this contact with only part of the new list.
-                    DeleteBrokerEnquiry(Obj.EmpanelmentID, EmplContID);
-                    Log("Activity", "Adding Broker Enquiries");
-                    // An empty list from the API still clears the stored enquiries, so the contact
-                    // ends with none.
-                    foreach (mBrokerEnquirySFDCNew item in lstJSONList)
+                    // network or JSON failure leaves the old enquiries in place; the delete and the
+                    // adds share one transaction, so a failure while adding rolls back the delete too.
+                    using (TransactionScope scope = new TransactionScope())
                     {
-                        mBrokerEnquiry enquiry = item.ToBrokerEnquiry();
-                        enquiry.EmplContID = EmplContID;
-                        enquiry.EmplID = Obj.EmpanelmentID;
-                        // These three fields are always stored as "-" whatever the API returned
-                        // for them.
-                        enquiry.SFDC_MobileNumberC = "-";
-                        enquiry.SFDC_PropStrengthBrokerContactC = "-";
-                        enquiry.SFDC_OldCommentsC = "-";
-                        AddBrokerEnquiry(enquiry);
+                        DeleteBrokerEnquiry(Obj.EmpanelmentID, EmplContID);
+                        Log("Activity", "Adding Broker Enquiries");
+                        // An empty list from the API still clears the stored enquiries, so the contact
+                        // ends with none.
+                        foreach (mBrokerEnquirySFDCNew item in lstJSONList)
+                        {
+                            mBrokerEnquiry enquiry = item.ToBrokerEnquiry();
+                            enquiry.EmplContID = EmplContID;
+                            enquiry.EmplID = Obj.EmpanelmentID;
+                            // These three fields are always stored as "-" whatever the API returned
+                            // for them.
+                            enquiry.SFDC_MobileNumberC = "-";
+                            enquiry.SFDC_PropStrengthBrokerContactC = "-";
+                            enquiry.SFDC_OldCommentsC = "-";
+                            AddBrokerEnquiry(enquiry);
+                        }
+                        scope.Complete();
                     }
                 }
             }
