@@ -417,7 +417,6 @@ namespace WalkInConsole
         private static void Log(string type, string message)
         {
             Console.WriteLine(message);
-            string path = getLogText(type);
             string pathPrefix = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             // One log file per calendar day, appended to; the Logs folder beside the executable
@@ -425,7 +424,7 @@ namespace WalkInConsole
             // caller.
             using (StreamWriter w = File.AppendText(pathPrefix + "\\Logs\\" + getLogFileName()))
             {
-                w.WriteLine(path + "\t \t" + message);
+                w.WriteLine(getLogText(type) + "\t \t" + message);
             }
         }
 
