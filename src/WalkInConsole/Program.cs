@@ -29,8 +29,7 @@ namespace WalkInConsole
                 Log("Start", "===========================================================================");
                 // The Start marker is logged before this query, so a database failure here is
                 // still bracketed by Start and End in the log.
-                var dataObj = db.GetDataSet("usp_GetBookingEmplID", ref cmd);
-                DataTable dt = dataObj.Tables[0];
+                DataTable dt = db.GetDataSet("usp_GetBookingEmplID", ref cmd).Tables[0];
                 int total = dt.Rows.Count;
                 int i = 0;
 
@@ -69,7 +68,7 @@ namespace WalkInConsole
         {
             DbCommand cmd = null;
             DataAccess db = new DataAccess();
-            DataSet result = db.GetDataSet("usp_EmpanelmentContact", ref cmd,
+            return db.GetDataSet("usp_EmpanelmentContact", ref cmd,
                 "@EmplContID", SqlDbType.VarChar, empl.EmplContID, ParameterDirection.Input,
 
                 "@Name", SqlDbType.VarChar, empl.Name, ParameterDirection.Input,
@@ -118,7 +117,6 @@ namespace WalkInConsole
                 "@LPIN", SqlDbType.VarChar, empl.LPIN, ParameterDirection.Input,
 
                 "@flag", SqlDbType.VarChar, flag, ParameterDirection.Input);
-            return result;
         }
 
         public static mEmpanelmentContact GetEmpanelmentContactDetails(string EmplContID)

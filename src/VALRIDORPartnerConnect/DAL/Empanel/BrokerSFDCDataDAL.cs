@@ -12,7 +12,7 @@ namespace VALRIDORPartnerConnect.DAL.Empanel
         {
             DbCommand cmd = null;
             DataAccess db = new DataAccess();
-            DataSet result = db.GetDataSet("usp_BrokerEnquiry", ref cmd,
+            return db.GetDataSet("usp_BrokerEnquiry", ref cmd,
                 "@EmplContID", SqlDbType.VarChar, obj.EmplContID, ParameterDirection.Input,
                 "@EmplID", SqlDbType.VarChar, obj.EmplID, ParameterDirection.Input,
                 "@SFDC_Id", SqlDbType.VarChar, obj.SFDC_Id, ParameterDirection.Input,
@@ -21,20 +21,18 @@ namespace VALRIDORPartnerConnect.DAL.Empanel
                 "@SFDC_PropStrengthBrokerContactC", SqlDbType.VarChar, obj.SFDC_PropStrengthBrokerContactC, ParameterDirection.Input,
                 "@SFDC_OldCommentsC", SqlDbType.VarChar, obj.SFDC_OldCommentsC, ParameterDirection.Input,
                 "@flag", SqlDbType.VarChar, flag, ParameterDirection.Input);
-            return result;
         }
 
         public DataSet BrokerBookingData(mBrokerBooking obj, string flag)
         {
             DbCommand cmd = null;
             DataAccess db = new DataAccess();
-            DataSet result = db.GetDataSet("usp_BrokerBooking", ref cmd,
+            return db.GetDataSet("usp_BrokerBooking", ref cmd,
                 "@EmplContID", SqlDbType.VarChar, obj.EmplContID, ParameterDirection.Input,
                 "@EmplID", SqlDbType.VarChar, obj.EmplID, ParameterDirection.Input,
                 "@SFDC_Id", SqlDbType.VarChar, obj.SFDC_Id, ParameterDirection.Input,
                 "@SFDC_Name", SqlDbType.VarChar, obj.SFDC_Name, ParameterDirection.Input,
                 "@flag", SqlDbType.VarChar, flag, ParameterDirection.Input);
-            return result;
         }
     }
 }
