@@ -192,7 +192,7 @@ namespace WalkInConsole
                 Obj = GetEmpanelmentContactDetails(EmplContID);
                 string JsonData;
                 string url = "https://bookings.partner-api.example:8085/HerokuCommonAPI/getViewBookings?pancrd=" + Obj.Pan_No;
-                Log("PanNo", Obj.Pan_No.ToString());
+                Log("PanNo", Obj.Pan_No);
                 WebRequest request = WebRequest.Create(url);
 
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
@@ -243,7 +243,7 @@ namespace WalkInConsole
                 if (Obj.Pan_No != "")
                 {
                     string JsonData;
-                    string url = ConfigurationManager.AppSettings["PartnerApiUrl"] + "getViewEnquirys?pancrd=" + Obj.Pan_No.ToString();
+                    string url = ConfigurationManager.AppSettings["PartnerApiUrl"] + "getViewEnquirys?pancrd=" + Obj.Pan_No;
                     WebRequest request = WebRequest.Create(url);
                     request.Method = "POST";
                     // The token is obtained once in Main and reused for every contact, so if it
